@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GamePanel : MonoBehaviour {
+
+	public GameObject giveUpButton;
+	public GameObject passTurnButton;
+	public Text opponentText;
+}

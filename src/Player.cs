@@ -1,0 +1,4 @@
+public class Player {
+	public string playerNickname;
+	public int level;
+}
