@@ -5,7 +5,9 @@ using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine {
-	public class Object { public static T[] FindObjectsOfType<T>() => GameObject.all.Where(g => g.activeSelf).SelectMany(g => g.GetComponents<T>()).ToArray(); }
+	public class Object {
+		public static T[] FindObjectsOfType<T>() => GameObject.all.Where(g => g.activeSelf).SelectMany(g => g.GetComponents<T>()).ToArray();
+	}
 
 	public class Component : Object {
 		public GameObject gameObject;
@@ -35,7 +37,7 @@ namespace UnityEngine {
 
 		public GameObject gameObject => this;
 		public static GameObject Find(string name) => all.FirstOrDefault(g => g.activeSelf && g.name == name);
-		public T AddComponent<T>() where T : Component =>(T)AddComponent(typeof(T));
+		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public T GetComponent<T>() => GetComponents<T>().FirstOrDefault();
 		public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 		public void SetActive(bool value) => activeSelf = value;
@@ -57,7 +59,7 @@ namespace UnityEngine {
 				b.Call("Update");
 			Time.time += 0.1f;
 			foreach (MonoBehaviour b in all.SelectMany(g => g.GetComponents<MonoBehaviour>()).ToArray())
-				foreach (var i in b.invokes.Where(i => i.time <= Time.time).ToArray()) {
+				foreach (var i in b.invokes.Where(d => d.time <= Time.time).ToArray()) {
 					b.invokes.Remove(i);
 					b.Call(i.name);
 				}
